@@ -1,0 +1,2 @@
+class Map<T1, T2> {
+}

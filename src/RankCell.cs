@@ -1,0 +1,32 @@
+using UnityEngine;
+
+public class RankCell : System.IComparable<RankCell> {
+
+    public int uid;
+    public string name;
+    public int count;
+    public float lastTime;
+
+    public RankCell(int uid, string name, int count, float lastTime) {
+        this.uid = uid;
+        this.name = name;
+        this.count = count;
+        this.lastTime = lastTime;
+    }
+
+    // 排序大小
+    public int CompareTo(RankCell other) {
+        // A null entry sorts after every real one.
+        if (other == null)
+            return -1;
+
+        // 排序规则一
+        if (count > other.count)
+            return -1;
+        else if (count == other.count) {
+            // Equal counts give 0. lastTime is not used as a tie-breaker.
+            return count.CompareTo(other.count);
+        } else
+            return 1;
+    }
+}
