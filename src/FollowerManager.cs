@@ -32,7 +32,7 @@ public class FollowerManager : MonoSingleton<FollowerManager> {
 		return res;
 	}
 
-	public GameObject GetPooledObject(bool active) {
+	public GameObject GetPooledObject(bool active = true) {
 		// 查找处于停用状态的用户, 重复利用其资源(从当前查找点开始找)
 		//遍历所有对象=>是否不存在
 		GameObject obj = null;
