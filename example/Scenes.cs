@@ -23,9 +23,9 @@ public static class Scenes
         Engine.AddPrefab("Prefab/Role/Player", () => Role<PlayerController>("Player"));
         Engine.AddPrefab("Prefab/Role/NPC", () => Role<NPCController>("NPC"));
         Engine.AddPrefab("Prefab/Role/Follower", BuildFollower);
-        Engine.AddPrefab("Prefab/Role/FollowerAvatar", Avatar);
+        Engine.AddPrefab("Prefab/Role/FollowerAvatar", () => Avatar("FollowerAvatar"));
         foreach (string id in RoleIds)
-            Engine.AddPrefab("Prefab/Role/RoleSelect/" + id, Avatar);
+            Engine.AddPrefab("Prefab/Role/RoleSelect/" + id, () => Avatar(id));
         for (int i = 1; i <= 15; i++)
             Engine.AddPrefab(string.Format("Prefab/Obstacle/Obstacle{0:D2}", i), BuildObstacle);
         Engine.AddPrefab("Prefab/Star/Star", () =>
@@ -95,9 +95,9 @@ public static class Scenes
         return source;
     }
 
-    static GameObject Avatar()
+    static GameObject Avatar(string name)
     {
-        GameObject avatar = Obj("Avatar");
+        GameObject avatar = Obj(name);
         avatar.AddComponent<Animator>();
         return avatar;
     }

@@ -487,6 +487,7 @@ public abstract class Entity : FSMEntity
     public void Execute()
     {
         fsm.Execute();
+        UpdateWarningState();
 
         //Collide
         if (CollideOpen)
@@ -1096,10 +1097,10 @@ public abstract class Entity : FSMEntity
 
             if (_warningTime <= 0)
             {
-                // A tease and a dodge fire when either counter stayed at zero through the whole
-                // warning window, not only when both did. Both counters are then cleared, so each
-                // warning window counts on its own.
-                if (_loseFollowerInWarningTime == 0 || _beHitCountInWarningTime == 0)
+                // A tease and a dodge fire only when both counters stayed at zero through the whole
+                // warning window. Both counters are then cleared, so each warning window counts on
+                // its own.
+                if (_loseFollowerInWarningTime == 0 && _beHitCountInWarningTime == 0)
                 {
                     ShowEmoji(EmojiType.kTease);
                     OnDodge(null);

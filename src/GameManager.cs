@@ -489,9 +489,8 @@ public class GameManager : MonoSingleton<GameManager> {
         {
             var ts = spawnpoints[i];
             var follower = followerMgr.GetPooledObject();
-            // Random.Range(-1, 1) with ints yields only -1 or 0, so the "> 0" test is never true
-            // and the offset is always -2 on both x and z.
-            follower.transform.position = ts.position + new Vector3(Random.Range(-1, 1)>0? 2 : -2, 0, Random.Range(-1, 1)>0? 2 : -2);
+            // Random.Range(0, 2) with ints yields 0 or 1, so each axis takes a random side, 2 or -2.
+            follower.transform.position = ts.position + new Vector3(Random.Range(0, 2)>0? 2 : -2, 0, Random.Range(0, 2)>0? 2 : -2);
             follower.transform.rotation = ts.rotation;
             follower.transform.parent = followerGroup;
         }
@@ -716,7 +715,7 @@ public class GameManager : MonoSingleton<GameManager> {
     }
     /// <summary>
     /// The parameter shadows the gameTime field; decrementing it has no effect outside. The label
-    /// shows whole minutes and fractional seconds formatted to two digits.
+    /// shows whole minutes and whole seconds formatted to two digits.
     /// </summary>
     void CountDown(float gameTime)
     {
@@ -731,7 +730,7 @@ public class GameManager : MonoSingleton<GameManager> {
             {
                 timer = 0;
                  gameTime -= 1;
-                 uiCD.gameObject.GetComponent<Text>().text= m.ToString()+":"+string.Format("{0:00}", s);//Text组件
+                 uiCD.gameObject.GetComponent<Text>().text= m.ToString()+":"+string.Format("{0:00}", (int)s);//Text组件
                 if (uiCD.gameObject.GetComponent<Text>().text == "0:30")
                 {
                     Debug.Log("wtf");
@@ -826,6 +825,7 @@ public class GameManager : MonoSingleton<GameManager> {
         }
         UI.SetActive(true);
         curState = State.Run;
+        MonoSingleton<PopCrashManager>.Instance.StartGame();
     }
 
     /// <summary>

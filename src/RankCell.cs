@@ -24,8 +24,8 @@ public class RankCell : System.IComparable<RankCell> {
         if (count > other.count)
             return -1;
         else if (count == other.count) {
-            // Equal counts give 0. lastTime is not used as a tie-breaker.
-            return count.CompareTo(other.count);
+            // Equal counts put the earlier lastTime first.
+            return lastTime.CompareTo(other.lastTime);
         } else
             return 1;
     }
