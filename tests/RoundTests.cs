@@ -77,31 +77,6 @@ public class RoundTests : GameTest
         Assert.Equal(x, player.transform.position.x);
     }
 
-    /// <summary>The player grabs a prop and throws it at a bot in range, with force 3.</summary>
-    Obstacle ThrowAtRival(PlayerController player, NPCController rival)
-    {
-        Only(player, rival);
-        player.DropObstacle();
-        ClearField();
-        Obstacle prop = FreeProp();
-        Place(player, 0, 0);
-        Place(prop, 0, 0);
-        Place(rival, 20, 20);
-        rival.navMeshAgent.isStopped = true;
-        Frames(2);
-        Assert.True(player.IsGrabObstacle());
-        Assert.True(prop.IsGrabbed);
-        Assert.Equal(player.transform, prop.transform.parent);
-        Assert.Equal(1.5f + prop.extendOffset.y, prop.transform.localPosition.y, 3);
-
-        Place(rival, player.transform.position.x + player.transform.forward.x * 5, player.transform.position.z + player.transform.forward.z * 5);
-        Assert.True(FramesUntil(() => prop.IsThrowing, 20));
-        Vector3 velocity = prop.GetComponent<Rigidbody>().velocity;
-        Assert.Equal(5 * 3f, new Vector3(velocity.x, 0, velocity.z).magnitude, 1);
-        Assert.Equal(rival, prop.toEntity);
-        return prop;
-    }
-
     [Fact]
     public void The_player_grabs_a_prop_and_throws_it_at_a_rival_in_the_fan()
     {
