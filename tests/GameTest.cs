@@ -66,7 +66,10 @@ public abstract class GameTest : IDisposable
     protected static PlayerController Player => (PlayerController)Game.entities[0];
     protected static NPCController Bot(int index) => (NPCController)Game.entities[index];
 
-    /// <summary>Takes every other role off the field, so that only these play.</summary>
+    /// <summary>
+    /// Takes every other role off the field, so that only these play, each empty-handed and back in
+    /// its normal state (a role may have grabbed or thrown in the first frames).
+    /// </summary>
     protected static void Only(params Entity[] keep)
     {
         foreach (Entity entity in Game.entities.ToArray())
@@ -75,6 +78,11 @@ public abstract class GameTest : IDisposable
                 Game.entities.Remove(entity);
                 entity.gameObject.SetActive(false);
             }
+        foreach (Entity entity in keep)
+        {
+            entity.DropObstacle();
+            entity.fsm.ChangeState(entity is PlayerController ? PlayerControlState.Instance : PatrolState.Instance);
+        }
     }
 
     protected static void Place(Component c, float x, float z) =>
@@ -100,7 +108,6 @@ public abstract class GameTest : IDisposable
     protected static Obstacle ThrowAtRival(PlayerController player, NPCController rival)
     {
         Only(player, rival);
-        player.DropObstacle();
         ClearField();
         Obstacle prop = FreeProp();
         Place(player, 0, 0);
