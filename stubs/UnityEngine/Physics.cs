@@ -64,14 +64,11 @@ namespace UnityEngine
         public readonly Collider collider;
         internal Collision(Collider collider) { this.collider = collider; }
         public Transform transform => collider.hitTransform;
-        public GameObject gameObject => transform.gameObject;
     }
 
     public struct RaycastHit
     {
         public Collider collider;
-        public Vector3 point;
-        public float distance;
         public Transform transform => collider.hitTransform;
     }
 
@@ -186,7 +183,7 @@ namespace UnityEngine
                 if (inside || miss || near > best) continue;
                 best = near;
                 found = true;
-                hitInfo = new RaycastHit { collider = c, point = origin + dir * near, distance = near };
+                hitInfo = new RaycastHit { collider = c };
             }
             return found;
         }
