@@ -111,9 +111,10 @@ public abstract class GameTest : IDisposable
         ClearField();
         Obstacle prop = FreeProp();
         Place(player, 0, 0);
-        Place(prop, 0, 0);
         Place(rival, 20, 20);
         rival.navMeshAgent.isStopped = true;
+        Frames(1);
+        Place(prop, 0, 0);
         Frames(2);
         Assert.True(player.IsGrabObstacle());
         Assert.True(prop.IsGrabbed);

@@ -41,7 +41,7 @@ public class RulesTests : GameTest
         Put(At(0, 6));
         Obstacle wall = FreeProp();
         Vector3 between = At(0, 3);
-        Place(wall, between.x, between.z);
+        wall.transform.position = new Vector3(between.x, wall.extendOffset.y, between.z);
         Assert.False(player.CheckTargetInFireRange(rival));
     }
 
