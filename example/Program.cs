@@ -68,9 +68,9 @@ public static class Commands
                 default: Console.WriteLine("unknown command: " + line); break;
             }
         }
-        catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException)
+        catch (Exception e)
         {
-            Console.WriteLine("bad command: " + line);
+            Console.WriteLine("bad command: " + line + " (" + e.Message + ")");
         }
     }
 
