@@ -74,14 +74,15 @@ public static class Commands
         }
     }
 
-    // Calls a public method without arguments on the active component of that type, as a button would.
+    // Calls a public method without arguments on the active component of that type, as a button would;
+    // a method whose button is hidden is not called.
     static void Click(string target)
     {
         string[] parts = target.Split('.');
         Type type = typeof(GameManager).Assembly.GetType(parts[0]);
         MethodInfo method = type?.GetMethod(parts.Length > 1 ? parts[1] : "", Type.EmptyTypes);
         UnityEngine.Object component = type == null ? null : UnityEngine.Object.FindObjectOfType(type);
-        if (method == null || !component)
+        if (method == null || !component || Scenes.Buttons.TryGetValue(target, out GameObject button) && !button.activeInHierarchy)
         {
             Console.WriteLine("nothing to click: " + target);
             return;

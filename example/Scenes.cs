@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -10,6 +11,8 @@ public static class Scenes
 {
     public static readonly string[] RoleIds = { "Retro_01", "Retro_02", "Retro_03", "Retro_04" };
     const float ArenaHalf = 30;
+    /// <summary>The button object of each "Type.Method" that has one; a hidden button can't be pressed.</summary>
+    public static readonly Dictionary<string, GameObject> Buttons = new Dictionary<string, GameObject>();
 
     public static void Register()
     {
@@ -269,6 +272,9 @@ public static class Scenes
         select.PosRmb = Obj("PosRmb", canvas, true, new Vector3(200, 300, 0)).transform;
         select.PosOne = Obj("PosOne", canvas, true, new Vector3(0, 300, 0)).transform;
         select.audioSource = Audio(select.gameObject, "click");
+        Buttons["Select.OnBtnGold"] = select.BtnGoldBuy;
+        Buttons["Select.OnBtnRmb"] = select.BtnRmbBuy;
+        Buttons["Select.OnBtnBack"] = select.BtnBack;
     }
 
     static void BuildLockRole()

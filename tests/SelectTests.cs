@@ -51,14 +51,19 @@ public class SelectTests : GameTest
         Assert.True(Screen.task.activeSelf);
     }
 
-    [Fact]
-    public void Buying_with_too_little_gold_does_nothing()
+    [Theory]
+    [InlineData(49, 1)]     // Retro_01 for 50 gold: too little, and its rmb button is hidden
+    [InlineData(1000, 3)]   // Retro_04 is sold for rmb only: both buttons hidden
+    public void Buying_with_too_little_gold_or_from_a_hidden_button_does_nothing(int gold, int swipes)
     {
-        OpenRoleSelect(49);
-        Run("swipe -200", "click Select.OnBtnGold", "frames 1");
+        OpenRoleSelect(gold);
+        for (int i = 0; i < swipes; i++)
+            Run("swipe -200");
+        Run("click Select.OnBtnGold", "click Select.OnBtnRmb", "frames 1");
         Assert.Equal("RoleSelect", Scene);
-        Assert.Equal(49, PlayerPrefs.GetInt("Gold"));
+        Assert.Equal(gold, PlayerPrefs.GetInt("Gold"));
         Assert.Equal("", PlayerPrefs.GetString("NowRoleName"));
+        Assert.Equal(0, PlayerPrefs.GetInt("NowIndex"));
     }
 
     [Fact]
