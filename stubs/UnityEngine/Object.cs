@@ -55,14 +55,7 @@ namespace UnityEngine
 
         public static T[] FindObjectsOfType<T>() where T : Object => Engine.Live<T>().ToArray();
 
-        public static Object FindObjectOfType(Type type)
-        {
-            foreach (GameObject go in Engine.objects.ToArray())
-                if (go.activeInHierarchy)
-                    foreach (Component c in go.components)
-                        if (type.IsInstanceOfType(c)) return c;
-            return null;
-        }
+        public static Object FindObjectOfType(Type type) => Engine.Live<Component>().Find(type.IsInstanceOfType);
 
         static T Clone<T>(T original, Transform parent, (Vector3, Quaternion)? place) where T : Object
         {
