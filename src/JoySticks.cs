@@ -35,7 +35,6 @@ public class JoySticks : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDra
     // Use this for initialization
     void Start () {
         if (joySticks) joySticks.gameObject.SetActive(false);
-        joySticks = null;
     }
 
     public void OnBeginDrag(PointerEventData eventData) {

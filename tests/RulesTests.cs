@@ -137,6 +137,9 @@ public class RulesTests : GameTest
         Run("drag 150 0");
         Assert.Equal(100, stick.Horizontal, 3);
         Assert.Equal(0, stick.Vertical, 3);
+        Transform knob = stick.joySticks;
+        Assert.True(knob.gameObject.activeSelf);
+        Assert.Equal(300, knob.position.x, 3);
         Run("drag 30 -40");
         Assert.Equal(30, stick.Horizontal, 3);
         Assert.Equal(-40, stick.Vertical, 3);
@@ -144,5 +147,6 @@ public class RulesTests : GameTest
         Run("release");
         Assert.False(stick.IsWorking);
         Assert.Equal(0, stick.Horizontal);
+        Assert.False(knob.gameObject.activeSelf);
     }
 }
