@@ -574,6 +574,7 @@ public abstract class Entity : FSMEntity
         {
             IsMoving = true;
             //Navigation
+            _navMeshAgent.isStopped = false;
             _navMeshAgent.SetDestination(destination);
         }else
         {

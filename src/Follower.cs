@@ -313,6 +313,7 @@ public class Follower : MonoBehaviour {
 		if(NavMeshOpen)
 		{
 			IsMoving = true;
+			_navMeshAgent.isStopped = false;
 			_navMeshAgent.SetDestination(destination);
 		}
 	}

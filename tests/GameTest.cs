@@ -112,7 +112,7 @@ public abstract class GameTest : IDisposable
         Obstacle prop = FreeProp();
         Place(player, 0, 0);
         Place(rival, 20, 20);
-        rival.navMeshAgent.isStopped = true;
+        rival.navMeshAgent.speed = 0;
         Frames(1);
         Place(prop, 0, 0);
         Frames(2);

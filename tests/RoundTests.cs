@@ -123,6 +123,7 @@ public class RoundTests : GameTest
         Place(Game.stars[0], 4, 0);
         Game.stars[0].gameObject.SetActive(true);
         Assert.Equal(PatrolState.Instance, bot.fsm.CurrentState);
+        bot.CancelDestination();
         bot.fsm.ChangeState(PatrolState.Instance);
         Assert.True(FramesUntil(() => bot.starScore == 1, 100));
 
@@ -181,7 +182,12 @@ public class RoundTests : GameTest
             Place(f, 0, 0.5f);
         Frames(1);
         Assert.Equal(5, player.FollowerCount);
-        Assert.Equal(Follower.State.Idle, idle.Single(f => !player.followers.Contains(f)).state);
+        Follower spare = idle.Single(f => !player.followers.Contains(f));
+        Assert.Equal(Follower.State.Idle, spare.state);
+        spare.CancelDestination();
+        spare.SetMoveDestination(new Vector3(-20, 0, 0.5f));
+        Frames(20);
+        Assert.True(spare.transform.position.x < -10);
 
         first.state = Follower.State.Collide;
         Assert.Equal(4, player.FollowerCount);
@@ -201,7 +207,7 @@ public class RoundTests : GameTest
         Only(player, Bot(1), Bot(2), Bot(3));
         ClearField();
         foreach (Entity bot in Game.entities)
-            bot.navMeshAgent.isStopped = true;
+            bot.navMeshAgent.speed = 0;
         Frames(1);
         Bot(1).ChangeStarScore(3);
         Frames(5);
@@ -323,7 +329,7 @@ public class RoundTests : GameTest
         PlayerController player = Player;
         NPCController rival = Bot(1);
         Only(player, rival);
-        rival.navMeshAgent.isStopped = true;
+        rival.navMeshAgent.speed = 0;
         player.WillBeAttack(null);
         Frames(52);
         Assert.True(Emoji(player, "EmojiTease").activeSelf);

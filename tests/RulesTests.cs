@@ -22,7 +22,7 @@ public class RulesTests : GameTest
         Only(player, rival);
         ClearField();
         Place(player, 0, 0);
-        rival.navMeshAgent.isStopped = true;
+        rival.navMeshAgent.speed = 0;
         Frames(1);
         Vector3 forward = player.transform.forward;
         Vector3 At(float degrees, float distance) => Quaternion.Euler(0, degrees, 0) * forward * distance;
