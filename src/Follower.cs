@@ -69,11 +69,14 @@ public class Follower : MonoBehaviour {
 			if (value) {
 				if (_avatarIdleModel)
 					_avatarIdleModel.SetActive(false);
-				// The follow model is rebuilt only when the leader's avatar prefab name differs.
+				// The follow model is rebuilt only when the leader's avatar name differs (a clone is
+				// named after its source plus "(Clone)"); the old follow model is then destroyed.
 				// Destroying the idle model means the next AvatarIdle set instantiates it again.
-				if (_avatarFollowModel == null || _avatarFollowModel.name != value.name) {
+				if (_avatarFollowModel == null || _avatarFollowModel.name != value.name + "(Clone)") {
 					if (_avatarIdleModel)
 						Destroy(_avatarIdleModel);
+					if (_avatarFollowModel)
+						Destroy(_avatarFollowModel);
 					_avatarFollowModel = Instantiate(value);
 					_avatarFollowModel.transform.parent = gameObject.transform;
 					_avatarFollowModel.transform.localPosition = Vector3.zero;

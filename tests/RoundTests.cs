@@ -197,6 +197,10 @@ public class RoundTests : GameTest
 
         Frames(700);
         Assert.Equal(GameConfig.sFollowerActiveCount, FollowerManager.Instance.GetActiveCount());
+        Place(first, 0, 0.5f);
+        Frames(1);
+        Assert.Equal(player, first.Leader);
+        Assert.Single(first.transform.Cast<Transform>(), t => t.name.StartsWith(player.GetAvatar().name));
     }
 
     [Fact]
