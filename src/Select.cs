@@ -179,6 +179,11 @@ public class Select : MonoBehaviour
             if (Input.GetMouseButtonDown(0))
             {
             }
+            // A release outside the band ends the touch too.
+            if (Input.GetKeyUp(KeyCode.Mouse0))
+            {
+                fingerTouchState = FINGER_STATE_NULL;
+            }
         
         }
              
