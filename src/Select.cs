@@ -169,22 +169,17 @@ public class Select : MonoBehaviour
                 toAddFingerAction();
             }
 
-            //触屏结束（End）
-            if (Input.GetKeyUp(KeyCode.Mouse0))
-            {
-                fingerTouchState = FINGER_STATE_NULL;
-            }
         } 
         else {
             if (Input.GetMouseButtonDown(0))
             {
             }
-            // A release outside the band ends the touch too.
-            if (Input.GetKeyUp(KeyCode.Mouse0))
-            {
-                fingerTouchState = FINGER_STATE_NULL;
-            }
         
+        }
+        //触屏结束（End）, inside the band or outside it
+        if (Input.GetKeyUp(KeyCode.Mouse0))
+        {
+            fingerTouchState = FINGER_STATE_NULL;
         }
              
     }
