@@ -205,10 +205,10 @@ public abstract class Entity : FSMEntity
         }
         if(mEmoji.ContainsKey(type))
         {
-            var pingPong = mEmoji[type].GetComponent<PosByWorld>();
-            if (pingPong)
+            var posByWorld = mEmoji[type].GetComponent<PosByWorld>();
+            if (posByWorld)
             {
-                pingPong.Show(1);
+                posByWorld.Show(1);
             }
             _preEmoji = mEmoji[type];
         }
@@ -360,10 +360,10 @@ public abstract class Entity : FSMEntity
 
         if (obstaclesGroup == null)
         {
-            GameObject grabOnstacles = GameObject.Find("Obstacles");
-            if (grabOnstacles)
+            GameObject obstaclesObject = GameObject.Find("Obstacles");
+            if (obstaclesObject)
             {
-                obstaclesGroup = grabOnstacles.transform;
+                obstaclesGroup = obstaclesObject.transform;
             }
             else
             {
@@ -731,7 +731,7 @@ public abstract class Entity : FSMEntity
     public Obstacle FindCanGrabObstacle(float maxDistance = 0)
     {
         Obstacle grabObstacle = null;
-        float mininumDistance2 = 999999;
+        float minimumDistance2 = 999999;
         Vector3 currentPosition = transform.position;
         Obstacle[] obstacles = obstaclesGroup.GetComponentsInChildren<Obstacle>();
 
@@ -743,15 +743,15 @@ public abstract class Entity : FSMEntity
         if (maxDistance > 0)
         {
             float maxDistance2 = maxDistance * maxDistance;
-            foreach (Obstacle obstalce in obstacles)
+            foreach (Obstacle obstacle in obstacles)
             {
-                if (obstalce.CanGrab)
+                if (obstacle.CanGrab)
                 {
-                    float distance2 = (obstalce.transform.position - currentPosition).sqrMagnitude;
-                    if (distance2 < maxDistance2 && distance2 < mininumDistance2)
+                    float distance2 = (obstacle.transform.position - currentPosition).sqrMagnitude;
+                    if (distance2 < maxDistance2 && distance2 < minimumDistance2)
                     {
-                        grabObstacle = obstalce;
-                        mininumDistance2 = distance2;
+                        grabObstacle = obstacle;
+                        minimumDistance2 = distance2;
                     }
                 }
             }
@@ -763,10 +763,10 @@ public abstract class Entity : FSMEntity
                 if (obstacle.CanGrab)
                 {
                     float distance2 = (obstacle.transform.position - currentPosition).sqrMagnitude;
-                    if (distance2 < mininumDistance2)
+                    if (distance2 < minimumDistance2)
                     {
                         grabObstacle = obstacle;
-                        mininumDistance2 = distance2;
+                        minimumDistance2 = distance2;
                     }
                 }
             }
@@ -789,7 +789,7 @@ public abstract class Entity : FSMEntity
     public Star FindStar(float maxDistance = 0)
     {
         Star findStar = null;
-        float mininumDistance2 = 999999;
+        float minimumDistance2 = 999999;
         Vector3 currentPosition = transform.position;
         Star[] stars = starsGroup.GetComponentsInChildren<Star>();
         if (maxDistance > 0)
@@ -800,10 +800,10 @@ public abstract class Entity : FSMEntity
                 if (star.gameObject.activeSelf)
                 {
                     float distance2 = (star.transform.position - currentPosition).sqrMagnitude;
-                    if (distance2 < maxDistance2 && distance2 < mininumDistance2)
+                    if (distance2 < maxDistance2 && distance2 < minimumDistance2)
                     {
                         findStar = star;
-                        mininumDistance2 = distance2;
+                        minimumDistance2 = distance2;
                     }
                 }
             }
@@ -815,10 +815,10 @@ public abstract class Entity : FSMEntity
                 if (star.gameObject.activeSelf)
                 {
                     float distance2 = (star.transform.position - currentPosition).sqrMagnitude;
-                    if (distance2 < mininumDistance2)
+                    if (distance2 < minimumDistance2)
                     {
                         findStar = star;
-                        mininumDistance2 = distance2;
+                        minimumDistance2 = distance2;
                     }
                 }
             }
@@ -829,7 +829,7 @@ public abstract class Entity : FSMEntity
     public Follower FindFollower(float maxDistance = 0)
     {
         Follower findFollower = null;
-        float mininumDistance2 = 999999;
+        float minimumDistance2 = 999999;
         Vector3 currentPosition = transform.position;
         Follower[] followers = followersGroup.GetComponentsInChildren<Follower>();
         if (maxDistance > 0)
@@ -840,10 +840,10 @@ public abstract class Entity : FSMEntity
                 if (follower.Leader == null)
                 {
                     float distance2 = (follower.transform.position - currentPosition).sqrMagnitude;
-                    if (distance2 < maxDistance2 && distance2 < mininumDistance2)
+                    if (distance2 < maxDistance2 && distance2 < minimumDistance2)
                     {
                         findFollower = follower;
-                        mininumDistance2 = distance2;
+                        minimumDistance2 = distance2;
                     }
                 }
             }
@@ -855,10 +855,10 @@ public abstract class Entity : FSMEntity
                 if (follower.Leader == null)
                 {
                     float distance2 = (follower.transform.position - currentPosition).sqrMagnitude;
-                    if (distance2 < mininumDistance2)
+                    if (distance2 < minimumDistance2)
                     {
                         findFollower = follower;
-                        mininumDistance2 = distance2;
+                        minimumDistance2 = distance2;
                     }
                 }
             }
@@ -874,7 +874,7 @@ public abstract class Entity : FSMEntity
             || force)
         {
             Entity findEntity = null;
-            float mininumDistance2 = 999999;
+            float minimumDistance2 = 999999;
             Vector3 currentPosition = transform.position;
             Entity[] entities = rolesGroup.GetComponentsInChildren<Entity>();
             if (maxDistance > 0)
@@ -886,10 +886,10 @@ public abstract class Entity : FSMEntity
                     if (entity.camp.id != camp.id)
                     {
                         float distance2 = (entity.transform.position - currentPosition).sqrMagnitude;
-                        if (distance2 < maxDistance2 && distance2 < mininumDistance2)
+                        if (distance2 < maxDistance2 && distance2 < minimumDistance2)
                         {
                             findEntity = entity;
-                            mininumDistance2 = distance2;
+                            minimumDistance2 = distance2;
                         }
                     }
                 }
@@ -901,10 +901,10 @@ public abstract class Entity : FSMEntity
                     if (entity.camp.id != camp.id)
                     {
                         float distance2 = (entity.transform.position - currentPosition).sqrMagnitude;
-                        if (distance2 < mininumDistance2)
+                        if (distance2 < minimumDistance2)
                         {
                             findEntity = entity;
-                            mininumDistance2 = distance2;
+                            minimumDistance2 = distance2;
                         }
                     }
                 }
@@ -1061,7 +1061,7 @@ public abstract class Entity : FSMEntity
 
     public void ExitFire()
     {
-        OnEixtFire();
+        OnExitFire();
     }
 
     public void DoFire()
@@ -1355,7 +1355,7 @@ public abstract class Entity : FSMEntity
     protected abstract void ResetToNormalState();
     protected abstract void OnCollidedByObstacle();
     protected abstract void OnEnterFire();
-    protected abstract void OnEixtFire();
+    protected abstract void OnExitFire();
     protected abstract void OnDodge(Obstacle obstacle);
 
     protected abstract void OnDead(Entity killer);

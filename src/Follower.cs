@@ -242,9 +242,9 @@ public class Follower : MonoBehaviour {
 		state = State.Idle;
 
 		// instantiate particle
-		GameObject prefabWalkEffect = MonoSingleton<EffectManager>.Instance.GetEffect(EffectManager.EffectType.kWalk, true, false);
-		prefabWalkEffect.transform.parent = gameObject.transform;
-		prefabWalkEffect.transform.localPosition = Vector3.zero;
+		GameObject walkEffect = MonoSingleton<EffectManager>.Instance.GetEffect(EffectManager.EffectType.kWalk, true, false);
+		walkEffect.transform.parent = gameObject.transform;
+		walkEffect.transform.localPosition = Vector3.zero;
 	}
 
 	void Update() {

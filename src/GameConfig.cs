@@ -77,8 +77,8 @@ public class GameConfig : AS.Singleton<GameConfig>
     public static float sCheckLvl1Distance = 10f;
     public static float sFireRange = 7f;
     public static float sFireForce = 3f;
-    public static float sSpwanStarInterval = 2f;
-    public static float sSpwanFollowerInterval = 2f;
+    public static float sSpawnStarInterval = 2f;
+    public static float sSpawnFollowerInterval = 2f;
     public static float sWarningTime = 1f;
     public static float sGameTime = 180f;
 

@@ -96,11 +96,11 @@ public class GameManager : MonoSingleton<GameManager> {
     public List<Star> stars = new List<Star>();
     List<Star> invalidStars = new List<Star>();
     float spawnStarDelta;
-    float spawnStarInterval = GameConfig.sSpwanStarInterval;
+    float spawnStarInterval = GameConfig.sSpawnStarInterval;
     [HideInInspector]
     public List<Transform> followers = new List<Transform>();
     float spawnFollowerDelta;
-    float spawnFollowerInterval = GameConfig.sSpwanFollowerInterval;
+    float spawnFollowerInterval = GameConfig.sSpawnFollowerInterval;
     [HideInInspector]
     public List<Entity> entities = new List<Entity>();
     [HideInInspector]
@@ -414,26 +414,26 @@ public class GameManager : MonoSingleton<GameManager> {
         int ix = Random.Range(0, spawnpoints.Count);
         var tsPlayer = spawnpoints[ix];
         spawnpoints.RemoveAt(ix);
-        GameObject plyaer = Instantiate(Resources.Load("Prefab/Role/Player") as GameObject, tsPlayer.position, tsPlayer.rotation);
-        plyaer.transform.parent = roleGroup;
+        GameObject player = Instantiate(Resources.Load("Prefab/Role/Player") as GameObject, tsPlayer.position, tsPlayer.rotation);
+        player.transform.parent = roleGroup;
         // An empty saved name falls back to the default label; the name doubles as the rank board
         // text.
         if (PlayerPrefs.GetString("PlayerName")=="")
         {
-            plyaer.name = "Player玩家名";
+            player.name = "Player玩家名";
         }
         else
         {
-            plyaer.name = PlayerPrefs.GetString("PlayerName");
+            player.name = PlayerPrefs.GetString("PlayerName");
         }
-        var pkPlayer = plyaer.GetComponent<PlayerController>();
+        var pkPlayer = player.GetComponent<PlayerController>();
         if (pkPlayer)
         {
             pkPlayer.uid = nextId++;
             pkPlayer.joySticks = joySticks;
             cameraFollow.SetTarget(pkPlayer);
-            AddHud(plyaer);
-            AddEmoji(plyaer);
+            AddHud(player);
+            AddEmoji(player);
 
             string rname = PlayerPrefs.GetString("NowRoleName");
             if (rname == "")
@@ -454,16 +454,16 @@ public class GameManager : MonoSingleton<GameManager> {
             spawnpoints.RemoveAt(ix);
             GameObject role = Instantiate(Resources.Load("Prefab/Role/NPC") as GameObject, tsRole.position, tsRole.rotation);
             int length = roleName.RoleName.Length;
-            int idex = Random.Range(0, length);
-            if(roleName.RoleName[idex].ChineseName!= "")
+            int nameIndex = Random.Range(0, length);
+            if(roleName.RoleName[nameIndex].ChineseName!= "")
             {
-                role.name = roleName.RoleName[idex].ChineseName;
+                role.name = roleName.RoleName[nameIndex].ChineseName;
             }
             else
             {
                 // Falls back to the entry at half the index when the picked name is empty; that
                 // entry is not checked for empty itself.
-                role.name = roleName.RoleName[idex/2].ChineseName;
+                role.name = roleName.RoleName[nameIndex/2].ChineseName;
             }
             role.transform.parent = roleGroup;
             var pkNpc = role.GetComponent<Entity>();
@@ -477,8 +477,8 @@ public class GameManager : MonoSingleton<GameManager> {
             // Camp id 0 is left to the player; bots get 1, 2, 3… in spawn order.
             role.GetComponent<Camp>().id = i + 1;
 
-            int radomIndex = Random.Range(0, roleConfig.PlayerConfig.Length);
-            string rid = roleConfig.PlayerConfig[radomIndex].Role_id;
+            int randomIndex = Random.Range(0, roleConfig.PlayerConfig.Length);
+            string rid = roleConfig.PlayerConfig[randomIndex].Role_id;
             string path = "Prefab/Role/RoleSelect/" + rid;
             pkNpc.LoadAvatar(path);
         }
@@ -612,16 +612,16 @@ public class GameManager : MonoSingleton<GameManager> {
     /// </summary>
     void InitObstacles()
     {
-        int effectLenth = 15;
+        int obstaclePrefabCount = 15;
         var spawnpoints = new List<Transform>(obstacleSpawnPoints);
         int initCount = Mathf.Min(GameConfig.sObstacleInitCount, spawnpoints.Count);
-        int index = Random.Range(0, effectLenth);
+        int index = Random.Range(0, obstaclePrefabCount);
 
         for (int i = 0; i < initCount; i++)
         {
             // index++ inside the expression is discarded by the assignment, so this computes index
             // % 15 + 1, stepping the number up by one each pass and wrapping after 15.
-            index = (index++) % effectLenth+1;
+            index = (index++) % obstaclePrefabCount+1;
             int ix = Random.Range(0, spawnpoints.Count);
             var ts = spawnpoints[ix];
             spawnpoints.RemoveAt(ix);
@@ -793,8 +793,8 @@ public class GameManager : MonoSingleton<GameManager> {
             // followers also spawn twice as often from here on.
             entity.gameObject.AddComponent<SpeedBuff>().SetData(entity, entity.MoveSpeed * 0.2f, feverTime);
         }
-        spawnStarInterval = GameConfig.sSpwanStarInterval * 0.5f;
-        spawnFollowerInterval = GameConfig.sSpwanFollowerInterval * 0.5f;
+        spawnStarInterval = GameConfig.sSpawnStarInterval * 0.5f;
+        spawnFollowerInterval = GameConfig.sSpawnFollowerInterval * 0.5f;
         audioSourceBG.clip = audioBgFever;
         audioSourceBG.loop = true;
         audioSourceBG.Play();
@@ -898,13 +898,13 @@ public class GameManager : MonoSingleton<GameManager> {
         Singleton<GameConfig>.Instance.UnLockRoleUpdate();
         MonoSingleton<PopCrashManager>.Instance.StarGameRank(MonoSingleton<PopCrashManager>.Instance.GameRank[playRanking]);
         MonoSingleton<PopCrashManager>.Instance.OverGame();
-        string setionStar =MonoSingleton<PopCrashManager>.Instance.GetSection(ngetStar);
-        MonoSingleton<PopCrashManager>.Instance.GetProp("star", setionStar);
+        string sectionStar =MonoSingleton<PopCrashManager>.Instance.GetSection(ngetStar);
+        MonoSingleton<PopCrashManager>.Instance.GetProp("star", sectionStar);
         // The knockout count is parsed back from the label text, which Update fills from the kill
         // rank.
         int playBeatInt = int.Parse(playBeat.text);
-        string setionBeat = MonoSingleton<PopCrashManager>.Instance.GetSection(playBeatInt);
-        MonoSingleton<PopCrashManager>.Instance.GetProp("beat", setionBeat);
+        string sectionBeat = MonoSingleton<PopCrashManager>.Instance.GetSection(playBeatInt);
+        MonoSingleton<PopCrashManager>.Instance.GetProp("beat", sectionBeat);
 
     }
 }

@@ -33,7 +33,7 @@ public class NPCController : Entity {
     protected override void OnEnterFire() {
     }
 
-    protected override void OnEixtFire() {
+    protected override void OnExitFire() {
         fsm.ChangeState(PatrolState.Instance);
     }
 

@@ -52,7 +52,7 @@ public class PlayerController : Entity {
     protected override void OnEnterFire() {
     }
 
-    protected override void OnEixtFire() {
+    protected override void OnExitFire() {
         fsm.ChangeState(PlayerControlState.Instance);
     }
 

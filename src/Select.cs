@@ -135,7 +135,7 @@ public class Select : MonoBehaviour
             Debug.Log(player[i].name);
         }
 
-        isDisplayn();
+        UpdateUnlockDisplay();
     }
 
     void Update()
@@ -214,7 +214,7 @@ public class Select : MonoBehaviour
                     Debug.Log("right");
                     now_child_index++;
                     PlayerCanvas.transform.Translate(new Vector3(-1, 0, 0) * 18 / 10);
-                    isDisplayn();
+                    UpdateUnlockDisplay();
                 }
             }
             else
@@ -224,7 +224,7 @@ public class Select : MonoBehaviour
                     now_child_index--;
                     Debug.Log("left");
                     PlayerCanvas.transform.Translate(new Vector3(1, 0, 0) * 18 / 10);
-                    isDisplayn();
+                    UpdateUnlockDisplay();
                 }
 
 
@@ -233,7 +233,7 @@ public class Select : MonoBehaviour
         }
 
     }
-    private void isDisplayn()
+    private void UpdateUnlockDisplay()
     {
         if (int.Parse(role_config.PlayerConfig[now_child_index].StartState) == (int)isLock.unLock) //不锁 开始已经解锁
         {
@@ -307,8 +307,8 @@ public class Select : MonoBehaviour
         string dest = role_config.PlayerConfig[num].UnlockingNum;
         dest = first + dest + last;
         string[] str = new string[] { complete, dest };
-        int languageNUm = int.Parse(roleConfig.PlayerConfig[num].language);
-        Task_txt.text = GameConfig.Instance.GetTextString(languageNUm,str);
+        int languageId = int.Parse(roleConfig.PlayerConfig[num].language);
+        Task_txt.text = GameConfig.Instance.GetTextString(languageId,str);
     }
     public void OnBtnGold() {
         audioSource.Play();
