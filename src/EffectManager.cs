@@ -102,7 +102,7 @@ public class EffectManager : AS.MonoSingleton<EffectManager>
         // With lockPoolSize set, a full pool returns null instead of growing.
         if (!lockPoolSize)
         {
-            GameObject o = Instantiate(prefabs[type], base.gameObject.transform);
+            GameObject o = Instantiate(prefabs[type], transform);
             o.SetActive(active);
             // Uncached instances are not tracked, so the pool never reuses them.
             if (cache)

@@ -431,7 +431,7 @@ public abstract class Entity : FSMEntity
         SetArrowShow(true);
         UpdateArrow(followers.Count);
 
-        _walkSmokeEffect = AS.MonoSingleton<EffectManager>.Instance.GetEffect(EffectManager.EffectType.kWalk, true, false);
+        _walkSmokeEffect = MonoSingleton<EffectManager>.Instance.GetEffect(EffectManager.EffectType.kWalk, true, false);
         _walkSmokeEffect.transform.parent = this.gameObject.transform;
         _walkSmokeEffect.transform.localPosition = Vector3.zero;
 
@@ -925,18 +925,17 @@ public abstract class Entity : FSMEntity
 
         Vector3 target = entity.transform.position - transform.position;
         float distance2 = target.sqrMagnitude;
-        float ditstance = FireDistance;
 
         // fireAngle is a half-angle. Together with the 40 degree value this gives an 80 degree
         // fan, matching the fireAngle*2 passed to the indicator.
-        if (distance2 <= ditstance * ditstance && Mathf.Abs(Vector3.Angle(transform.forward, target)) <= fireAngle)
+        if (distance2 <= FireDistance * FireDistance && Mathf.Abs(Vector3.Angle(transform.forward, target)) <= fireAngle)
         {
             //Raycast detect
             RaycastHit hit;
             // The ray starts one unit up and fires toward the target's origin. Any hit on an
             // entity or follower counts, even if it is not the target. Only other colliders in
             // between block the shot, and no hit at all means the line is clear.
-            if (Physics.Raycast(transform.position + Vector3.up, target, out hit, ditstance))
+            if (Physics.Raycast(transform.position + Vector3.up, target, out hit, FireDistance))
             {
                 if (hit.transform.GetComponent<Entity>() != null)
                 {
@@ -1076,8 +1075,7 @@ public abstract class Entity : FSMEntity
                 Fire(fireDir);
             }
 
-            var flap = Time.deltaTime;
-            fireDelta += flap;
+            fireDelta += Time.deltaTime;
             if (fireDelta >= fireInterval)
             {
                 ExitFire();
@@ -1119,7 +1117,7 @@ public abstract class Entity : FSMEntity
         starScore += score;
         
         // starNum must hold a StarNum component before any score change.
-        starNum.gameObject.GetComponent<StarNum>().SetStarNum(starScore.ToString());
+        starNum.GetComponent<StarNum>().SetStarNum(starScore.ToString());
 
         // Only gains update the last-star time. Losses, such as the reset on death, leave it as
         // is.
@@ -1162,9 +1160,9 @@ public abstract class Entity : FSMEntity
 
         // Each follower adds 0.5 to fire force and 0.4 to fire range over the starting values.
         // Example: 3 followers give sFireForce + 1.5 and sFireRange + 1.2.
-        FireForce = (_fireForceOrigin + followers.Count * 0.5f) * 1;
+        FireForce = _fireForceOrigin + followers.Count * 0.5f;
         // Goes through the property, so the attack range fan is rebuilt for the new distance.
-        FireDistance = (_fireDistanceOrigin + followers.Count * 0.4f) * 1;
+        FireDistance = _fireDistanceOrigin + followers.Count * 0.4f;
     }
 
     public bool AddFollower(Follower follower)
@@ -1272,7 +1270,7 @@ public abstract class Entity : FSMEntity
         SetCollideOpen(false,0);
 
         //Effect
-        GameObject deadEffect = AS.MonoSingleton<EffectManager>.Instance.GetEffect(EffectManager.EffectType.kDeath, true, true);
+        GameObject deadEffect = MonoSingleton<EffectManager>.Instance.GetEffect(EffectManager.EffectType.kDeath, true, true);
         deadEffect.transform.position = gameObject.transform.position;
         deadEffect.transform.rotation = gameObject.transform.rotation;
 

@@ -50,7 +50,7 @@ public class FollowerManager : MonoSingleton<FollowerManager> {
 
 		// 如果不存在，自动创建新的加入池中切换对象
 		if (obj == null && !lockPoolSize) {
-			obj = (GameObject)Instantiate(prefabFollower);
+			obj = Instantiate(prefabFollower);
 			pooledObjects.Add(obj);
 		}
 		if (obj != null) {

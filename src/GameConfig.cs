@@ -235,11 +235,9 @@ public class GameConfig : AS.Singleton<GameConfig>
     {
         // Roles whose Unlocking equals the task index as text get that task's progress copied into
         // complete.
-        int n = task_id;
-
         bool need_save = false;
 
-        string a = n.ToString();
+        string a = task_id.ToString();
 
         // Uses roleConfig directly, so RoleConfig must have been loaded first.
         for (int i = 0; i < roleConfig.PlayerConfig.Length; i++)

@@ -266,20 +266,20 @@ public class GameManager : MonoSingleton<GameManager> {
         InitStars();
         InitRoles();
 
-        playBeat = uiGameBeat.gameObject.GetComponent<Text>();
+        playBeat = uiGameBeat.GetComponent<Text>();
         playBeatNum = 0;
         playBeat.text = playBeatNum.ToString() ;//Text组件
         // InitRoles always adds the player first, so index 0 is the player; if the player prefab
         // lacks PlayerController a null entry sits there instead.
         playerId = entities[0].uid;
-        rank1Star = uiGameRank1Star.gameObject.GetComponent<Text>();
-        rank2Star = uiGameRank2Star.gameObject.GetComponent<Text>();
-        rank3Star = uiGameRank3Star.gameObject.GetComponent<Text>();
-        rank1name = uiGameRank1Name.gameObject.GetComponent<Text>();
-        rank2name = uiGameRank2Name.gameObject.GetComponent<Text>();
-        rank3name = uiGameRank3Name.gameObject.GetComponent<Text>();
-        myRankStar = uiGameRankSelfStar.gameObject.GetComponent<Text>();
-        myRankName = uiGameRankSelfName.gameObject.GetComponent<Text>();
+        rank1Star = uiGameRank1Star.GetComponent<Text>();
+        rank2Star = uiGameRank2Star.GetComponent<Text>();
+        rank3Star = uiGameRank3Star.GetComponent<Text>();
+        rank1name = uiGameRank1Name.GetComponent<Text>();
+        rank2name = uiGameRank2Name.GetComponent<Text>();
+        rank3name = uiGameRank3Name.GetComponent<Text>();
+        myRankStar = uiGameRankSelfStar.GetComponent<Text>();
+        myRankName = uiGameRankSelfName.GetComponent<Text>();
         audioSourceBG.clip = audioBgNormal;
         audioSourceBG.loop = true;
         audioSourceBG.Play();
@@ -527,8 +527,8 @@ public class GameManager : MonoSingleton<GameManager> {
                     var pt = ts.position;
                     // Integer Range(-3, 3) gives -3..2, so the jitter is skewed one unit toward
                     // negative.
-                    pt.x += UnityEngine.Random.Range(-3, 3);
-                    pt.z += UnityEngine.Random.Range(-3, 3);
+                    pt.x += Random.Range(-3, 3);
+                    pt.z += Random.Range(-3, 3);
                     follower.transform.position = pt;
                     follower.transform.rotation = ts.rotation;
                     follower.transform.parent = followerGroup;
@@ -545,7 +545,7 @@ public class GameManager : MonoSingleton<GameManager> {
     void InitStars()
     {
         List<Transform> spawnpoints = starSpawnPoints;
-        GameObject prefab = Resources.Load(string.Format("Prefab/Star/Star", "Star")) as GameObject;
+        GameObject prefab = Resources.Load("Prefab/Star/Star") as GameObject;
         if (prefab == null)
         {
             return;
@@ -682,25 +682,25 @@ public class GameManager : MonoSingleton<GameManager> {
     {
         GameObject emojiSad = Instantiate(Resources.Load("Prefab/HUD/EmojiSad") as GameObject);
         emojiSad.transform.SetParent(canvas.transform, false);
-        emojiSad.gameObject.GetComponent<PosByWorld>().people = people;
-        people.gameObject.GetComponent<Entity>().SetEmoji(Entity.EmojiType.kSad, emojiSad);
+        emojiSad.GetComponent<PosByWorld>().people = people;
+        people.GetComponent<Entity>().SetEmoji(Entity.EmojiType.kSad, emojiSad);
         emojiSad.SetActive(false);
 
         GameObject emojiSmile = Instantiate(Resources.Load("Prefab/HUD/EmojiSmile") as GameObject);
         emojiSmile.transform.SetParent(canvas.transform, false);
-        emojiSmile.gameObject.GetComponent<PosByWorld>().people = people;
+        emojiSmile.GetComponent<PosByWorld>().people = people;
         people.GetComponent<Entity>().SetEmoji(Entity.EmojiType.kSmile, emojiSmile);
         emojiSmile.SetActive(false);
 
         GameObject emojiLaugh = Instantiate(Resources.Load("Prefab/HUD/EmojiLaugh") as GameObject);
         emojiLaugh.transform.SetParent(canvas.transform, false);
-        emojiLaugh.gameObject.GetComponent<PosByWorld>().people = people;
+        emojiLaugh.GetComponent<PosByWorld>().people = people;
         people.GetComponent<Entity>().SetEmoji(Entity.EmojiType.kLaugh, emojiLaugh);
         emojiLaugh.SetActive(false);
 
         GameObject emojiTease = Instantiate(Resources.Load("Prefab/HUD/EmojiTease") as GameObject);
         emojiTease.transform.SetParent(canvas.transform, false);
-        emojiTease.gameObject.GetComponent<PosByWorld>().people = people;
+        emojiTease.GetComponent<PosByWorld>().people = people;
         people.GetComponent<Entity>().SetEmoji(Entity.EmojiType.kTease, emojiTease);
         emojiTease.SetActive(false);
     }
@@ -709,9 +709,9 @@ public class GameManager : MonoSingleton<GameManager> {
     {
         GameObject hud = Instantiate(Resources.Load("Prefab/HUD/star") as GameObject);
         hud.transform.SetParent(canvas.transform, false);
-        hud.gameObject.GetComponent<PosByWorld>().people = people;
-        people.gameObject.GetComponent<Entity>().SetStar(hud);
-        hud.gameObject.SetActive(true);
+        hud.GetComponent<PosByWorld>().people = people;
+        people.GetComponent<Entity>().SetStar(hud);
+        hud.SetActive(true);
     }
     /// <summary>
     /// The parameter shadows the gameTime field; decrementing it has no effect outside. The label
@@ -730,8 +730,8 @@ public class GameManager : MonoSingleton<GameManager> {
             {
                 timer = 0;
                  gameTime -= 1;
-                 uiCD.gameObject.GetComponent<Text>().text= m.ToString()+":"+string.Format("{0:00}", (int)s);//Text组件
-                if (uiCD.gameObject.GetComponent<Text>().text == "0:30")
+                 uiCD.GetComponent<Text>().text= m.ToString()+":"+string.Format("{0:00}", (int)s);//Text组件
+                if (uiCD.GetComponent<Text>().text == "0:30")
                 {
                     Debug.Log("wtf");
                 }
@@ -749,25 +749,25 @@ public class GameManager : MonoSingleton<GameManager> {
         if (starRank.Count >= 3)
         {
             rank1Star.text =starRank[0].count.ToString() ;//Text组件
-            rank1name.text = starRank[0].name.ToString();//Text组件
+            rank1name.text = starRank[0].name;//Text组件
             rank2Star.text = starRank[1].count.ToString() ;//Text组件
-            rank2name.text = starRank[1].name.ToString() ;//Text组件
+            rank2name.text = starRank[1].name;//Text组件
             rank3Star.text = starRank[2].count.ToString() ;//Text组件
-            rank3name.text = starRank[2].name.ToString() ;//Text组件
+            rank3name.text = starRank[2].name;//Text组件
             for (int i = 0; i < starRank.Count; i++)
             {
                 if (starRank[i].uid == playerId)
                 {
                     if (i < 3)
                     {
-                        uiMyRank.gameObject.SetActive(false);
+                        uiMyRank.SetActive(false);
                         playRanking = i;
                     }
                     else
                     {
-                        uiMyRank.gameObject.SetActive(true);
+                        uiMyRank.SetActive(true);
                         myRankStar.text = starRank[i].count.ToString();//Text组件
-                        myRankName.text = starRank[i].name.ToString();//Text组件
+                        myRankName.text = starRank[i].name;//Text组件
                         playRanking = i;
                         int r = i+1;
                         // Ranks 4 and lower load a sprite by one-based number, e.g. index 4 loads

@@ -48,7 +48,7 @@ public class Launch : MonoBehaviour
     }
 
     public int LoginDay() {
-        System.DateTime d2 = Convert.ToDateTime(System.DateTime.Now);
+        System.DateTime d2 = System.DateTime.Now;
         System.DateTime d1 = Convert.ToDateTime(PlayerPrefs.GetString("LoginTime"));
         // The cast truncates, so 1.9 days gives 1.
         int countDays = (int)d2.Subtract(d1).TotalDays;

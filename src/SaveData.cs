@@ -26,58 +26,47 @@ public class SaveData : MonoBehaviour
     public void SaveRoleTask(ETaskType roleTask, int data) {
         if (roleTask == ETaskType.NONLOCK) {
             // Key names here must match the keys GetRoleTask reads.
-            int complete = PlayerPrefs.GetInt("noLockTaskComplete");
-            data += complete;
+            data += PlayerPrefs.GetInt("noLockTaskComplete");
             PlayerPrefs.SetInt("noLockTaskComplete", data);
         }
         else if (roleTask == ETaskType.PLAYALL) {
-            int playAll = PlayerPrefs.GetInt("PLAYALLTask");
-            data += playAll;
+            data += PlayerPrefs.GetInt("PLAYALLTask");
             PlayerPrefs.SetInt("PLAYALLTask", data);
         }
         else if (roleTask == ETaskType.PLAYSTAR) {
-            int playStar = PlayerPrefs.GetInt("PLAYSTARTask");
-            data += playStar;
+            data += PlayerPrefs.GetInt("PLAYSTARTask");
             PlayerPrefs.SetInt("PLAYSTARTask", data);
         }
         else if (roleTask == ETaskType.PLAYCHICKEN) {
-            int playChicken = PlayerPrefs.GetInt("PLAYCHICKENTask");
-            data += playChicken;
+            data += PlayerPrefs.GetInt("PLAYCHICKENTask");
             PlayerPrefs.SetInt("PLAYCHICKENTask", data);
         }
         else if (roleTask == ETaskType.CHAOSWAR) {
-            int PLAYCHAOSWARTask = PlayerPrefs.GetInt("CHAOSWARTask");
-            data += PLAYCHAOSWARTask;
+            data += PlayerPrefs.GetInt("CHAOSWARTask");
             PlayerPrefs.SetInt("CHAOSWARTask", data);
         }
         else if (roleTask == ETaskType.SIGNGAME) {
-            int signgame = PlayerPrefs.GetInt("SIGNGAMETask");
-            data += signgame;
+            data += PlayerPrefs.GetInt("SIGNGAMETask");
             PlayerPrefs.SetInt("SIGNGAMETask", data);
         }
         else if (roleTask == ETaskType.STARFIRST) {
-            int starfirst = PlayerPrefs.GetInt("STARFIRSTTask");
-            data += starfirst;
+            data += PlayerPrefs.GetInt("STARFIRSTTask");
             PlayerPrefs.SetInt("STARFIRSTTask", data);
         }
         else if (roleTask == ETaskType.CHICKENFIRST) {
-            int chickenfirst = PlayerPrefs.GetInt("CHICKENFIRSTTask");
-            data += chickenfirst;
+            data += PlayerPrefs.GetInt("CHICKENFIRSTTask");
             PlayerPrefs.SetInt("CHICKENFIRSTTask", data);
         }
         else if (roleTask == ETaskType.CHAOSWARFIRST) {
-            int kingfirst = PlayerPrefs.GetInt("CHAOSWARFIRSTTask");
-            data += kingfirst;
+            data += PlayerPrefs.GetInt("CHAOSWARFIRSTTask");
             PlayerPrefs.SetInt("CHAOSWARFIRSTTask", data);
         }
         else if (roleTask == ETaskType.WATCH) {
-            int WATCH = PlayerPrefs.GetInt("WATCHTask");
-            data += WATCH;
+            data += PlayerPrefs.GetInt("WATCHTask");
             PlayerPrefs.SetInt("WATCHTask", data);
         }
         else if (roleTask == ETaskType.KILLER) {
-            int KILLER = PlayerPrefs.GetInt("KILLERTask");
-            data += KILLER;
+            data += PlayerPrefs.GetInt("KILLERTask");
             PlayerPrefs.SetInt("KILLERTask", data);
         }
     }
@@ -92,48 +81,37 @@ public class SaveData : MonoBehaviour
         //8：第一次获取胜利 9：生存之道 10：终结者
         int getdata = 0;
         if (taskType == 0) {
-            var task = PlayerPrefs.GetInt("noLockTaskComplete");
-            getdata = task;
+            getdata = PlayerPrefs.GetInt("noLockTaskComplete");
         }
         else if (taskType == 1) {
-            var task = PlayerPrefs.GetInt("PLAYALLTask");
-            getdata = task;
+            getdata = PlayerPrefs.GetInt("PLAYALLTask");
         }
         else if (taskType == 2) {
-            var task = PlayerPrefs.GetInt("PLAYSTARTask");
-            getdata = task;
+            getdata = PlayerPrefs.GetInt("PLAYSTARTask");
         }
         else if (taskType == 3) {
-            var task = PlayerPrefs.GetInt("PLAYCHICKENTask");
-            getdata = task;
+            getdata = PlayerPrefs.GetInt("PLAYCHICKENTask");
         }
         else if (taskType == 4) {
-            var task = PlayerPrefs.GetInt("CHAOSWARTask");
-            getdata = task;
+            getdata = PlayerPrefs.GetInt("CHAOSWARTask");
         }
         else if (taskType == 5) {
-            var task = PlayerPrefs.GetInt("SIGNGAMETask");
-            getdata = task;
+            getdata = PlayerPrefs.GetInt("SIGNGAMETask");
         }
         else if (taskType == 6) {
-            var task = PlayerPrefs.GetInt("STARFIRSTTask");
-            getdata = task;
+            getdata = PlayerPrefs.GetInt("STARFIRSTTask");
         }
         else if (taskType == 7) {
-            var task = PlayerPrefs.GetInt("CHICKENFIRSTTask");
-            getdata = task;
+            getdata = PlayerPrefs.GetInt("CHICKENFIRSTTask");
         }
         else if (taskType == 8) {
-            var task = PlayerPrefs.GetInt("CHAOSWARFIRSTTask");
-            getdata = task;
+            getdata = PlayerPrefs.GetInt("CHAOSWARFIRSTTask");
         }
         else if (taskType == 9) {
-            var task = PlayerPrefs.GetInt("WATCHTask");
-            getdata = task;
+            getdata = PlayerPrefs.GetInt("WATCHTask");
         }
         else if (taskType == 10) {
-            var task = PlayerPrefs.GetInt("KILLERTask");
-            getdata = task;
+            getdata = PlayerPrefs.GetInt("KILLERTask");
         }
         return getdata;
     }

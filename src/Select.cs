@@ -170,12 +170,6 @@ public class Select : MonoBehaviour
             }
 
         } 
-        else {
-            if (Input.GetMouseButtonDown(0))
-            {
-            }
-        
-        }
         //触屏结束（End）, inside the band or outside it
         if (Input.GetKeyUp(KeyCode.Mouse0))
         {
@@ -252,8 +246,7 @@ public class Select : MonoBehaviour
                     //位置更换
                     BtnGoldBuy.transform.position = PosGold.position;
                     txt_gold.text = role_config.PlayerConfig[now_child_index].GoldBuy;
-                    Vector3 PosFrist = PosOne.transform.position;
-                    BtnGoldBuy.transform.position = PosFrist;
+                    BtnGoldBuy.transform.position = PosOne.transform.position;
                     BtnRmbBuy.SetActive(false);
                 }
                 WatchTask();
@@ -269,8 +262,7 @@ public class Select : MonoBehaviour
                     //一个解锁方式按钮
                     BtnGoldBuy.SetActive(true);
                     //位置更换
-                    Vector3 PosFrist = PosOne.transform.position;
-                    BtnGoldBuy.transform.position = PosFrist;
+                    BtnGoldBuy.transform.position = PosOne.transform.position;
                     txt_gold.text = role_config.PlayerConfig[now_child_index].GoldBuy;
                     BtnRmbBuy.SetActive(false);
                 }
@@ -300,14 +292,13 @@ public class Select : MonoBehaviour
 
     private void WatchTask() {
         task.SetActive(true);
-        int num = now_child_index;
         string first = "<color=red>";
         string last = "</color>";
-        string complete = role_config.PlayerConfig[num].complete;
-        string dest = role_config.PlayerConfig[num].UnlockingNum;
+        string complete = role_config.PlayerConfig[now_child_index].complete;
+        string dest = role_config.PlayerConfig[now_child_index].UnlockingNum;
         dest = first + dest + last;
         string[] str = new string[] { complete, dest };
-        int languageId = int.Parse(roleConfig.PlayerConfig[num].language);
+        int languageId = int.Parse(roleConfig.PlayerConfig[now_child_index].language);
         Task_txt.text = GameConfig.Instance.GetTextString(languageId,str);
     }
     public void OnBtnGold() {

@@ -11,11 +11,11 @@ public class StarNum : MonoBehaviour
     {
         // Resets the shown count to 0, overwriting any value set in the Inspector.
         startNum = "0";
-        num.text = startNum.ToString();
+        num.text = startNum;
     }
     public void SetStarNum(string starCount)
     {
-        num.text = starCount.ToString();
+        num.text = starCount;
     }
     // Update is called once per frame
     void Update()
