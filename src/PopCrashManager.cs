@@ -86,7 +86,7 @@ public class PopCrashManager : MonoSingleton<PopCrashManager>
 
     }
     //任务统计
-    public void FinishTask(ETaskType id) {
+    public void FinshTask(ETaskType id) {
             // Indexed by the enum's numeric value, so TaskConfig must be in ETaskType order.
             TDGAMission.OnCompleted(taskConfig.TaskConfig[(int)id].TaskType);
     }

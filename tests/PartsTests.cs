@@ -106,7 +106,7 @@ public class PartsTests : GameTest
         manager.GetProp("star", "5-10");
         manager.StartGame();
         manager.OverGame();
-        manager.FinishTask(ETaskType.KILLER);
+        manager.FinshTask(ETaskType.KILLER);
         manager.StarGameRank("starGame2");
         manager.UseRoleName("Retro_02");
         Assert.Equal(new[] { "OnEvent", "Mission.OnBegin", "Mission.OnCompleted", "Mission.OnCompleted", "Item.OnUse", "Item.OnUse" },
